@@ -50,10 +50,13 @@ namespace passkeep
 		private HybridDictionary id2pass;
 		
 		private ICryptoTransform encRij;
-		private ICryptoTransform enc3des;
+		// Mono's TripleDES transforms keep the chaining state of the last value (CanReuseTransform
+		// is false), so each value gets a new transform from the keyed algorithm
+		private SymmetricAlgorithm alg3des;
+		private ICryptoTransform enc3des { get { return alg3des.CreateEncryptor (); } }
 		
 		private ICryptoTransform decRij;
-		private ICryptoTransform dec3des;
+		private ICryptoTransform dec3des { get { return alg3des.CreateDecryptor (); } }
 		
 		private Rectangle previousRect, previousRect2;
       private Cursor cursorCurrent;
@@ -81,7 +84,7 @@ namespace passkeep
 		private static extern IntPtr RealChildWindowFromPoint (IntPtr hWndParent, SeqPoint Point);
 
 		[DllImport("user32.dll", CharSet=CharSet.Auto, SetLastError=false, ThrowOnUnmappableChar=true)] 
-		private static extern bool SendMessage (IntPtr hWnd, int msg, int wParam, int lParam);
+		private static extern bool SendMessage (IntPtr hWnd, int msg, int wParam, IntPtr lParam);
 
 		[DllImport("user32.dll", SetLastError=false)]
       private static extern bool RegisterHotKey (IntPtr hWnd, int id, uint fsModifiers, uint vk);
@@ -405,7 +408,7 @@ namespace passkeep
 		{
          Application.AddMessageFilter (this);
 			assemblyPath = Assembly.GetExecutingAssembly ().Location;
-			int index = assemblyPath.LastIndexOf('\\');
+			int index = assemblyPath.LastIndexOf(Path.DirectorySeparatorChar);
 			if (index == -1)
 				return;
 			//
@@ -430,12 +433,12 @@ namespace passkeep
 				TripleDESCryptoServiceProvider des3 = new TripleDESCryptoServiceProvider ();
 				//
 				encRij = rij.CreateEncryptor (cp.KeyRij, cp.IVRij);
-				enc3des = des3.CreateEncryptor (cp.Key3des, cp.IV3des);
+				des3.Key = cp.Key3des;
+				des3.IV = cp.IV3des;
+				alg3des = des3;
                //
 				decRij = rij.CreateDecryptor (cp.KeyRij, cp.IVRij);
-				dec3des = des3.CreateDecryptor (cp.Key3des, cp.IV3des);
 				//
-				des3.Clear ();
 				rij.Clear ();
 				cp.Clear ();
          
@@ -810,7 +813,7 @@ namespace passkeep
 					IntPtr memIntPtr = Marshal.StringToCoTaskMemAuto (passString);
 					int len = passString.Length;
 					CheckPass.ClearString (passString);
-					SendMessage (hwnd, 0xC/*WM_SETTEXT*/, 0, memIntPtr.ToInt32());
+					SendMessage (hwnd, 0xC/*WM_SETTEXT*/, 0, memIntPtr);
 					CheckPass.ClearString (memIntPtr, len*Marshal.SystemDefaultCharSize);
 					Marshal.FreeCoTaskMem (memIntPtr);
 				}
@@ -921,8 +924,8 @@ namespace passkeep
 			rij.Clear ();
          //
          SymmetricAlgorithm des3 = new TripleDESCryptoServiceProvider ();
-			ICryptoTransform dec3des = des3.CreateDecryptor (cp.Key3des, cp.IV3des);
-			des3.Clear ();
+			des3.Key = cp.Key3des;
+			des3.IV = cp.IV3des;
 			cp.Clear ();
 			//
 			if (openFileImport.ShowDialog () == DialogResult.OK)
@@ -962,12 +965,12 @@ namespace passkeep
 						{
                      UserData ud;
                      string s = tr.GetAttribute ("user");
-							s = DecryptFromBase64 (s, dec3des);
+							s = DecryptFromBase64 (s, des3.CreateDecryptor ());
 							ud.user = EncryptAndBase64 (s, enc3des);
 							CheckPass.ClearString (s);
                      //
 							s = tr.GetAttribute ("data");
-							s = DecryptFromBase64 (s, dec3des);
+							s = DecryptFromBase64 (s, des3.CreateDecryptor ());
 							ud.pass = EncryptAndBase64 (s, enc3des);
 							CheckPass.ClearString (s);
 							//
@@ -1023,7 +1026,7 @@ namespace passkeep
                if (stream != null)
                   ((IDisposable)stream).Dispose ();
 					decRij.Dispose ();
-					dec3des.Dispose ();
+					des3.Clear ();
 				}
 			}
 		}
@@ -1031,9 +1034,8 @@ namespace passkeep
 		private void Clear ()
 		{
 			if (encRij != null)	{ encRij.Dispose (); encRij = null; }
-			if (enc3des != null){ enc3des.Dispose (); enc3des = null; }
+			if (alg3des != null){ alg3des.Clear (); alg3des = null; }
 			if (decRij != null)	{ decRij.Dispose (); decRij = null; }
-			if (dec3des != null){ dec3des.Dispose (); dec3des = null; }
 		}
 
 		private void menuAbout_Click(object sender, System.EventArgs e)

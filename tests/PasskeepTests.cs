@@ -1,0 +1,163 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using passkeep;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// passkeep's jobs through PassInfoKeep itself: its dialogs are answered as a person would.
+    /// The data file lies beside passkeep.exe; each test starts without one and removes it.
+    /// </summary>
+    public class PasskeepTests : IDisposable
+    {
+        private static readonly string Folder = Path.GetDirectoryName(typeof(PassInfoKeep).Assembly.Location);
+        private static readonly string Data = Path.Combine(Folder, "data");
+
+        public PasskeepTests()
+        {
+            Dispose();
+        }
+
+        public void Dispose()
+        {
+            foreach (string f in new[] { Data, Data + ".bak", Path.Combine(Folder, "other.dat") })
+                File.Delete(f);
+        }
+
+        /// <summary>Shows PassInfoKeep and gives the master password to its dialog.</summary>
+        private static PassInfoKeep Open(Ui ui, string master)
+        {
+            typeof(PassInfoKeep).GetField("notifyIcon", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new NotifyIcon());
+            PassInfoKeep form = new PassInfoKeep(false);
+            ui.Then<CheckPass>(f => Ui.Fill(f, master));
+            form.Show();
+            return form;
+        }
+
+        private static void Menu(PassInfoKeep form, string item)
+        {
+            ((MenuItem)Ui.Field(form, item)).PerformClick();
+        }
+
+        private static void Add(Ui ui, PassInfoKeep form, string id, string user, string pass)
+        {
+            ui.Then<AddNew>(f => Ui.Fill(f, id, user, pass));
+            Menu(form, "menuFileAdd");
+        }
+
+        private static ComboBox Keys(PassInfoKeep form)
+        {
+            return (ComboBox)Ui.Field(form, "cmbKeys");
+        }
+
+        /// <summary>The entry's user and password as PassInfoKeep decrypts them for the drag and send buttons.</summary>
+        private static string Entry(PassInfoKeep form, string id)
+        {
+            UserData ud = (UserData)((System.Collections.Specialized.HybridDictionary)Ui.Field(form, "id2pass"))[id];
+            PropertyInfo dec = typeof(PassInfoKeep).GetProperty("dec3des", BindingFlags.Instance | BindingFlags.NonPublic);
+            return Ui.Call(form, "DecryptFromBase64", ud.user, dec.GetValue(form)) + "/" + Ui.Call(form, "DecryptFromBase64", ud.pass, dec.GetValue(form));
+        }
+
+        [Fact]
+        public void AddedEntriesAreSavedAndReadBackWithTheSameMasterPassword()
+        {
+            Ui.Run(ui =>
+            {
+                PassInfoKeep form = Open(ui, "master");
+                Add(ui, form, "mail", "alice", "s3cret");
+                Add(ui, form, "bank", "bob", "pw2");
+                Add(ui, form, "bank", "bob", "pw3");
+                form.Close();
+                Assert.True(File.Exists(Data) && File.Exists(Data + ".bak"));
+
+                form = Open(ui, "master");
+                Assert.Equal(new[] { "bank", "mail" }, Keys(form).Items.Cast<string>());
+                Assert.Equal("alice/s3cret", Entry(form, "mail"));
+                Assert.Equal("bob/pw3", Entry(form, "bank"));
+                form.Close();
+            });
+        }
+
+        [Fact]
+        public void WrongMasterPasswordIsRefusedAndCancelCloses()
+        {
+            Ui.Run(ui =>
+            {
+                PassInfoKeep form = Open(ui, "master");
+                Add(ui, form, "mail", "alice", "s3cret");
+                form.Close();
+
+                // As Main runs it: modal, and ended by the refused password or by Cancel
+                form = new PassInfoKeep(false);
+                ui.Then<CheckPass>(f => Ui.Fill(f, "wrong")).Answer(DialogResult.OK);
+                form.ShowDialog();
+                Assert.True(ui.Done);
+                Assert.Contains("Unable to decrypt", ui.Seen.Last());
+                Assert.Empty(Keys(form).Items);
+
+                form = new PassInfoKeep(false);
+                ui.Then<CheckPass>(f => Ui.Press(f, DialogResult.Cancel));
+                form.ShowDialog();
+                Assert.True(ui.Done);
+            });
+        }
+
+        [Fact]
+        public void DeleteRemovesTheSelectedEntryOnlyAfterYes()
+        {
+            Ui.Run(ui =>
+            {
+                PassInfoKeep form = Open(ui, "master");
+                Add(ui, form, "bank", "bob", "pw2");
+                Add(ui, form, "mail", "alice", "s3cret");
+
+                ui.Answer(DialogResult.No);
+                Menu(form, "menuDelete");
+                Assert.Equal(2, Keys(form).Items.Count);
+
+                ui.Answer(DialogResult.Yes);
+                Menu(form, "menuDelete");
+                Assert.Equal(new[] { "mail" }, Keys(form).Items.Cast<string>());
+                form.Close();
+
+                form = Open(ui, "master");
+                Assert.Equal(new[] { "mail" }, Keys(form).Items.Cast<string>());
+                form.Close();
+            });
+        }
+
+        [Fact]
+        public void ImportTakesTheEntriesOfAnotherFileUnderItsOwnPassword()
+        {
+            Ui.Run(ui =>
+            {
+                PassInfoKeep form = Open(ui, "other");
+                Add(ui, form, "shop", "carol", "pw9");
+                Add(ui, form, "mail", "carol", "pw8");
+                form.Close();
+                File.Move(Data, Path.Combine(Folder, "other.dat"));
+                File.Delete(Data + ".bak");
+
+                form = Open(ui, "master");
+                Add(ui, form, "mail", "alice", "s3cret");
+                ui.Then<CheckPass>(f => Ui.Fill(f, "other"))
+                  .Then(f => f.GetType().Name == "DialogForm", Ui.PickFile((FileDialog)Ui.Field(form, "openFileImport"), Path.Combine(Folder, "other.dat")));
+                Menu(form, "menuImport");
+                Assert.Equal("carol/pw9", Entry(form, "shop"));
+                Assert.Equal("carol/pw8", Entry(form, "mail"));
+                form.Close();
+
+                form = Open(ui, "master");
+                Assert.Equal(new[] { "mail", "shop" }, Keys(form).Items.Cast<string>());
+                Assert.Equal("carol/pw9", Entry(form, "shop"));
+                form.Close();
+            });
+        }
+    }
+}
