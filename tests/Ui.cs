@@ -22,6 +22,9 @@ namespace Tests
             Exception error = null;
             Thread thread = new Thread(() =>
             {
+                // The server that shares this test process sets this process-wide flag at each
+                // sign-in; a program in its own process would not see it.
+                Control.CheckForIllegalCrossThreadCalls = false;
                 Ui ui = new Ui();
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
                 timer.Tick += (s, e) => ui.Tick();

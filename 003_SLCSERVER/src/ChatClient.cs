@@ -100,8 +100,6 @@ namespace SLC_SERVER
 
                     if (ClientData.StartsWith("[Chat]"))
                     {
-                        MessageBox.Show(ClientData);
-
                         ToWho = ClientData.Substring(7, ClientData.IndexOf(">{") - 7);
                         FromWho = ClientData.Substring(ClientData.IndexOf(">{") + 1 + 1, ClientData.IndexOf("}(") - ClientData.IndexOf(">{") - 2);
                         Msg = ClientData.Substring(ClientData.IndexOf("}(") + 1 + 1, ClientData.Length - 3 - ClientData.IndexOf("}("));

@@ -165,10 +165,10 @@ namespace SLC_SERVER
                     PopulateUserListView(UserName, DateTime.Now.ToLongTimeString(), IPEndPoint);
                 //Add the users login the onlineusers
                     OnlineClients.Add(tcpClient, UserName);                 
-                    CheckForIllegalCrossThreadCalls = true;
                     // Update the logginedusers label
                     toolStripStatusLabel3.Text = "Online Clients : " +
                     ListViewOnlineUser.Items.Count.ToString();
+                    CheckForIllegalCrossThreadCalls = true;
                     // Send the notification to all the users to update there user list
                     BroadcoastUserList(UserName);
                 }
@@ -184,8 +184,8 @@ namespace SLC_SERVER
                     swReceiver.Flush();
                     swReceiver = null;
                 }
-                //Return the bool variable that checks if the username and password exists
-                return IsExists;
+                //Return whether this connection signed in (a refused second sign-in gets no ChatClient)
+                return OnlineClients.ContainsKey(tcpClient);
             }
             else
                 return false;
