@@ -452,7 +452,8 @@ namespace SLC_SERVER
         
         private void startListeningToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            StartServer();
+            // Start from the menu does what the toolbar's Start does, new server keys first
+            btn_onserver_Click(sender, e);
         }
 
         private void btn_offserver_Click(object sender, EventArgs e)
