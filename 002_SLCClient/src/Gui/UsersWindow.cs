@@ -580,6 +580,7 @@ namespace SLC_Client.Gui
             this.ContactstreeView.Name = "ContactstreeView";
             this.ContactstreeView.Size = new System.Drawing.Size(196, 302);
             this.ContactstreeView.TabIndex = 0;
+            this.ContactstreeView.DoubleClick += new System.EventHandler(this.ContactDoubleClick);
             // 
             // groupBox1
             // 
