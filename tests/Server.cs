@@ -14,7 +14,8 @@ namespace Tests
 {
     /// <summary>
     /// One SLC server for the whole test run, started as a person would: SLC_MAIN on its own UI
-    /// thread, then its Start button. Its Data folder is the test host's, emptied first.
+    /// thread, then its Start button. Its Data folder is the test host's, emptied first; the
+    /// clients of the test process share it.
     /// Registered users: alice/pa, bob/pb, carol/pc, dave/pd.
     /// </summary>
     internal static class Server
@@ -30,8 +31,13 @@ namespace Tests
                 return;
             if (Directory.Exists(Data))
                 Directory.Delete(Data, true);
-            Directory.CreateDirectory(Data + "/Settings");
-            File.Copy(Path.GetDirectoryName(typeof(SLC_MAIN).Assembly.Location) + "/Data/Settings/Settings.dat", Data + "/Settings/Settings.dat");
+            // what the server and the client ship in Data beside their exes
+            string shipped = Path.GetDirectoryName(typeof(SLC_MAIN).Assembly.Location) + "/Data";
+            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Data + file.Substring(shipped.Length)));
+                File.Copy(file, Data + file.Substring(shipped.Length));
+            }
             UserManager users = new UserManager();
             foreach (string name in new[] { "alice", "bob", "carol", "dave" })
             {

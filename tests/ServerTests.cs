@@ -62,12 +62,12 @@ namespace Tests
             }
         }
 
-        /// <summary>Opens a window through the server's own menu or button, on its UI thread, and works it.</summary>
+        /// <summary>Opens a window through the click handler of the server's own menu item or button, on its UI thread, and works it.</summary>
         private static void OnServerWindow<T>(string opener, Action<T> work) where T : Form
         {
             Server.Main.Invoke(new Action(() =>
             {
-                ((ToolStripItem)Ui.Field(Server.Main, opener)).PerformClick();
+                Ui.Call(Server.Main, opener + "_Click", Server.Main, EventArgs.Empty);
                 T form = Application.OpenForms.OfType<T>().Last();
                 try { work(form); }
                 finally { form.Close(); }

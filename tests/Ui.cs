@@ -70,7 +70,12 @@ namespace Tests
                 if (form.Visible && steps.Peek().Item1(form))
                 {
                     Seen.Add(form.Text + ": " + (form.GetType().Name == "MessageBoxForm" ? Field(form, "msgbox_text") : string.Join(" ", All<Control>(form).Select(c => c.Text))));
-                    steps.Dequeue().Item2(form);
+                    Action<Form> act = steps.Dequeue().Item2;
+                    // a form of another thread is worked on its own thread
+                    if (form.InvokeRequired)
+                        form.BeginInvoke(new Action(() => act(form)));
+                    else
+                        act(form);
                     return;
                 }
             }
@@ -94,8 +99,14 @@ namespace Tests
         /// <summary>Picks a file in a (Mono) file dialog: its name box and its open/save button.</summary>
         public static Action<Form> PickFile(FileDialog dialog, string path)
         {
+            return PickFile(() => dialog, path);
+        }
+
+        public static Action<Form> PickFile(Func<FileDialog> dialogOf, string path)
+        {
             return form =>
             {
+                FileDialog dialog = dialogOf();
                 ((ComboBox)Field(dialog, "fileNameComboBox")).Text = path;
                 ((Button)Field(dialog, "openSaveButton")).PerformClick();
             };
@@ -120,6 +131,9 @@ namespace Tests
             {
                 if (DateTime.Now > end)
                     throw new TimeoutException("condition not met in " + seconds + " s");
+                // the server in this process sets it again at each sign-in and sign-off, before
+                // the line that makes the clients work here
+                Control.CheckForIllegalCrossThreadCalls = false;
                 Application.DoEvents();
                 Thread.Sleep(20);
             }

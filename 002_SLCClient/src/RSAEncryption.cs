@@ -73,6 +73,7 @@ namespace SLC_Client
                 RSACryptoServiceProvider RSAprovider = new RSACryptoServiceProvider(1024);
                 StreamReader fileReader = new StreamReader(Application.StartupPath + "\\Data\\Keys\\" + Reciever + ".xml");
                 string PublicKey = fileReader.ReadToEnd();
+                fileReader.Close();
                 RSAprovider.FromXmlString(PublicKey);
                 int value = 128;
                 byte[] data = Encoding.UTF32.GetBytes(Message);
@@ -113,6 +114,7 @@ namespace SLC_Client
                 RSACryptoServiceProvider RSAprovider = new RSACryptoServiceProvider(1024);
                 StreamReader fileReader = new StreamReader(Application.StartupPath + "\\Data\\Keys\\MinePrivate.xml");
                 string PrivateKey = fileReader.ReadToEnd();
+                fileReader.Close();
                 RSAprovider.FromXmlString(PrivateKey);
                 int size = 172;
                 int range = Message.Length / size;

@@ -22,10 +22,10 @@ namespace SLC_SERVER
             }
         }
 
-        // A missing file throws FileNotFoundException
+        // A missing file throws FileNotFoundException. Read only, so that threads may read at once.
         public static object Deserialize(string path)
         {
-            FileStream fs = new FileStream(path, FileMode.Open);
+            FileStream fs = File.OpenRead(path);
             try
             {
                 return new BinaryFormatter().Deserialize(fs);

@@ -164,6 +164,7 @@ namespace SLC_SERVER
                                 {
                                     StreamReader sr = new StreamReader(KeyPath);
                                     string p = sr.ReadToEnd();
+                                    sr.Close();
                                     TcpClient d = SLC_MAIN.GetTcpClient(FromWho);
                                     string Msg2Send = "[SendFile]<" + FileName + ">{" + ToWho + "}(" + ClientData.Substring(SecMark2Pos + 3, SecMark1Pos - (SecMark2Pos + 3)) + ")|" + p;
                                     if (d != null)

@@ -84,6 +84,7 @@ namespace SLC_SERVER
 
                 StreamReader sr = new StreamReader(Application.StartupPath + "\\Data\\Keys\\" + Reciever + ".xml");
                 string p = sr.ReadToEnd();
+                sr.Close();
                 myRSA.FromXmlString(p);
 
                 // size of the RSA modulus in bytes
@@ -163,6 +164,7 @@ namespace SLC_SERVER
 
                 StreamReader sr = new StreamReader(Application.StartupPath + "\\Data\\Keys\\ServerPrivate.xml");
                 string p = sr.ReadToEnd();
+                sr.Close();
                 myRSA.FromXmlString(p);
 
                 //difine the block size
