@@ -67,7 +67,11 @@ namespace Tests
         public ChatWindow Open(string contact)
         {
             TreeView tree = (TreeView)Ui.Field(Contacts, "ContactstreeView");
+            // in an update, Mono's tree repaints instead of scrolling, which would wait on the X
+            // events that the other UI threads of this process also take
+            tree.BeginUpdate();
             tree.SelectedNode = tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).First(n => n.Text == contact);
+            tree.EndUpdate();
             typeof(Control).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { EventArgs.Empty });
             return Chat(contact);
         }
@@ -102,11 +106,23 @@ namespace Tests
             ((TextBox)Ui.Field(chat, "MessageTextBox")).Text = text;
         }
 
+        /// <summary>
+        /// The clients' jobs in one flow: every window that an incoming line opens keeps its own
+        /// thread pumping for good (UsersWindow.UpdateChat), and Mono's X11 windows of several
+        /// threads race, so the flow opens as few as it can, and shows the file dialogs first.
+        /// </summary>
         [Fact]
-        public void SignInOpensTheContactsAfterTheServersReasonForAWrongPassword()
+        public void ClientsSignInChatReachOfflineContactsAndSendFiles()
         {
+            string original = Path.Combine(Path.GetTempPath(), "offer.bin");
+            string saved = Path.Combine(Path.GetTempPath(), "saved.bin");
+            byte[] content = new byte[5000];
+            new Random(7).NextBytes(content);
+            File.WriteAllBytes(original, content);
+            File.Delete(saved);
             Ui.Run(ui =>
             {
+                // a wrong password: the server's reason, and the sign-in window stays
                 Client dave = Client.SignIn("dave", "wrong");
                 Label status = (Label)Ui.Field(dave.Main, "lblStatus");
                 Ui.WaitFor(() => status.Text != "");
@@ -114,37 +130,42 @@ namespace Tests
                 Assert.True(dave.Main.Visible);
                 Assert.Null(dave.Contacts);
 
-                dave.Main.Dispose();
-                dave = Client.SignIn("dave", "pd");
-                Assert.False(dave.Main.Visible);
-                Assert.Equal("dave", dave.Contacts.Text);
-                Ui.WaitFor(() => dave.Tree() == "Online(0)[] Offline(3)[alice,bob,carol]");
-                dave.SignOff();
-            });
-        }
-
-        [Fact]
-        public void ChatReachesTheOtherClientAndAnOfflineContactAtItsNextSignIn()
-        {
-            Ui.Run(ui =>
-            {
                 Client alice = Client.SignIn("alice", "pa");
-                Client bob = Client.SignIn("bob", "pb");
-                Ui.WaitFor(() => alice.Tree() == "Online(1)[bob] Offline(2)[carol,dave]");
+                Assert.False(alice.Main.Visible);
+                Assert.Equal("alice", alice.Contacts.Text);
+                Ui.WaitFor(() => alice.Tree() == "Online(0)[] Offline(3)[bob,carol,dave]");
 
-                ChatWindow toBob = alice.Open("bob");
-                Assert.Equal("bob- Conversation", toBob.Text);
-                Type(toBob, "hello bob");
-                toBob.button1.PerformClick();
-                Assert.Contains("alice: hello bob", toBob.WholeChatTextBox.Text);
-                Assert.Equal("alice- Conversation", bob.WaitForChat("alice", "alice: hello bob").Text);
-
+                // an offline contact: the note, Send disabled, Enter hands the line to the server
                 ChatWindow toCarol = alice.Open("carol");
                 Assert.Contains("will be delievered when carol will get online", toCarol.WholeChatTextBox.Text);
                 Assert.False(toCarol.button1.Enabled);
                 Type(toCarol, "see you later");
                 Ui.Call(toCarol, "MessageTextBox_KeyDown", toCarol, new KeyEventArgs(Keys.Enter));
                 Ui.WaitFor(() => File.Exists(Server.Data + "/Offline/carol/alice.txt"));
+
+                Client bob = Client.SignIn("bob", "pb");
+                Ui.WaitFor(() => alice.Tree() == "Online(1)[bob] Offline(2)[carol,dave]");
+                ChatWindow toBob = alice.Open("bob");
+                Assert.Equal("bob- Conversation", toBob.Text);
+                // a file offered to bob, accepted and saved there, travels encrypted; first, while no
+                // window pumps on a thread of its own
+                ui.Then(f => f.GetType().Name == "DialogForm", Ui.PickFile((FileDialog)Ui.Field(toBob, "openFileDialog1"), original))
+                  .Answer(DialogResult.Yes)
+                  .Then(f => f.GetType().Name == "DialogForm", Ui.PickFile(() => (FileDialog)Ui.Field(bob.Contacts, "saveFileDialog1"), saved))
+                  .Answer(DialogResult.OK)
+                  .Answer(DialogResult.OK)
+                  .Answer(DialogResult.OK);
+                int seen = ui.Seen.Count;
+                toBob.sendFileToolStripMenuItem.PerformClick();
+                Ui.WaitFor(() => ui.Done && File.Exists(saved) && File.ReadAllBytes(saved).SequenceEqual(content), 60);
+                Assert.Contains("File Name : offer.bin " + Environment.NewLine + "Size : 5000 bytes", ui.Seen[seen + 1]);
+                Assert.Equal(new[] { "Everything is OK", "Everything is OK" }, ui.Seen.Skip(seen + 4).Select(t => t.Substring(t.IndexOf(": ") + 2)));
+                Assert.Contains("'offer.bin' was sent to bob", toBob.WholeChatTextBox.Text);
+
+                Type(toBob, "hello bob");
+                toBob.button1.PerformClick();
+                Assert.Contains("alice: hello bob", toBob.WholeChatTextBox.Text);
+                Assert.Equal("alice- Conversation", bob.WaitForChat("alice", "alice: hello bob").Text);
 
                 Client carol = Client.SignIn("carol", "pc");
                 Assert.Equal("Online(2)[alice,bob] Offline(1)[dave]", carol.Tree());
@@ -155,37 +176,6 @@ namespace Tests
                 carol.SignOff();
                 bob.SignOff();
                 Ui.WaitFor(() => alice.Tree() == "Online(0)[] Offline(3)[bob,carol,dave]");
-                alice.SignOff();
-            });
-        }
-
-        [Fact]
-        public void OfferedFileArrivesDecryptedWhereTheReceiverSavesIt()
-        {
-            string original = Path.Combine(Path.GetTempPath(), "offer.bin");
-            string saved = Path.Combine(Path.GetTempPath(), "saved.bin");
-            byte[] content = new byte[5000];
-            new Random(7).NextBytes(content);
-            File.WriteAllBytes(original, content);
-            File.Delete(saved);
-            Ui.Run(ui =>
-            {
-                Client alice = Client.SignIn("alice", "pa");
-                Client bob = Client.SignIn("bob", "pb");
-                ChatWindow toBob = alice.Open("bob");
-                ui.Then(f => f.GetType().Name == "DialogForm", Ui.PickFile((FileDialog)Ui.Field(toBob, "openFileDialog1"), original))
-                  .Answer(DialogResult.Yes)
-                  .Then(f => f.GetType().Name == "DialogForm", Ui.PickFile(() => (FileDialog)Ui.Field(bob.Contacts, "saveFileDialog1"), saved))
-                  .Answer(DialogResult.OK)
-                  .Answer(DialogResult.OK)
-                  .Answer(DialogResult.OK);
-                toBob.sendFileToolStripMenuItem.PerformClick();
-                Ui.WaitFor(() => ui.Done && File.Exists(saved) && File.ReadAllBytes(saved).SequenceEqual(content), 60);
-
-                Assert.Contains("File Name : offer.bin " + Environment.NewLine + "Size : 5000 bytes", ui.Seen[1]);
-                Assert.Equal(new[] { "Everything is OK", "Everything is OK" }, ui.Seen.Skip(4).Select(s => s.Substring(s.IndexOf(": ") + 2)));
-                Assert.Contains("'offer.bin' was sent to bob", toBob.WholeChatTextBox.Text);
-                bob.SignOff();
                 alice.SignOff();
             });
         }

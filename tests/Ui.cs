@@ -144,11 +144,6 @@ namespace Tests
             return FindField(obj.GetType(), name).GetValue(obj);
         }
 
-        public static void SetField(object obj, string name, object value)
-        {
-            FindField(obj.GetType(), name).SetValue(obj, value);
-        }
-
         private static FieldInfo FindField(Type type, string name)
         {
             for (; type != null; type = type.BaseType)
