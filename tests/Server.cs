@@ -57,7 +57,8 @@ namespace Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
             thread.Start();
-            shown.WaitOne();
+            if (!shown.WaitOne(TimeSpan.FromMinutes(1)))
+                throw new TimeoutException("the server's window did not show");
             Main.Invoke(new Action(() => ((ToolStripButton)Ui.Field(Main, "btn_onserver")).PerformClick()));
             IP = Main.GetLocalIP();
         }
