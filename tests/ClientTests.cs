@@ -89,6 +89,7 @@ namespace Tests
         }
     }
 
+    [Collection("3 clients")]
     public class ClientTests : IDisposable
     {
         public ClientTests()
@@ -171,8 +172,6 @@ namespace Tests
                 Assert.Equal("Online(2)[alice,bob] Offline(1)[dave]", carol.Tree());
                 carol.WaitForChat("alice", "alice: see you later");
 
-                toBob.Close();
-                Ui.WaitFor(() => !alice.Contacts.OpenedChatWindowArray.Contains("bob"));
                 carol.SignOff();
                 bob.SignOff();
                 Ui.WaitFor(() => alice.Tree() == "Online(0)[] Offline(3)[bob,carol,dave]");

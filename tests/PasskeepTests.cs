@@ -1,12 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using passkeep;
 using Xunit;
+using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Tests.ByName", "Tests")]
 
 namespace Tests
 {
@@ -14,6 +17,19 @@ namespace Tests
     /// passkeep's jobs through PassInfoKeep itself: its dialogs are answered as a person would.
     /// The data file lies beside passkeep.exe; each test starts without one and removes it.
     /// </summary>
+    /// <summary>
+    /// Runs the collections by name: passkeep, the server, then the clients, whose windows that
+    /// pump on threads of their own stay for the rest of the run.
+    /// </summary>
+    public class ByName : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+        {
+            return collections.OrderBy(c => c.DisplayName);
+        }
+    }
+
+    [Collection("1 passkeep")]
     public class PasskeepTests : IDisposable
     {
         private static readonly string Folder = Path.GetDirectoryName(typeof(PassInfoKeep).Assembly.Location);

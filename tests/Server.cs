@@ -60,6 +60,8 @@ namespace Tests
             if (!shown.WaitOne(TimeSpan.FromMinutes(1)))
                 throw new TimeoutException("the server's window did not show");
             Main.Invoke(new Action(() => ((ToolStripButton)Ui.Field(Main, "btn_onserver")).PerformClick()));
+            // its accept loop shows a message box when it is torn down: let the test host end without it
+            ((Thread)Ui.Field(Main, "ServerListenerThread")).IsBackground = true;
             IP = Main.GetLocalIP();
         }
 

@@ -10,6 +10,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>The server's jobs over loopback, with protocol peers as its clients.</summary>
+    [Collection("2 server")]
     public class ServerTests
     {
         public ServerTests()

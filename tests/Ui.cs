@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -124,13 +125,13 @@ namespace Tests
         }
 
         /// <summary>Waits, pumping messages, until the condition holds.</summary>
-        public static void WaitFor(Func<bool> condition, int seconds = 30)
+        public static void WaitFor(Func<bool> condition, int seconds = 30, [System.Runtime.CompilerServices.CallerFilePath] string file = "", [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
             while (!condition())
             {
                 if (DateTime.Now > end)
-                    throw new TimeoutException("condition not met in " + seconds + " s");
+                    throw new TimeoutException("condition at " + Path.GetFileName(file) + ":" + line + " not met in " + seconds + " s");
                 // the server in this process sets it again at each sign-in and sign-off, before
                 // the line that makes the clients work here
                 Control.CheckForIllegalCrossThreadCalls = false;
