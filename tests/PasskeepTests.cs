@@ -14,10 +14,6 @@ using Xunit.Abstractions;
 namespace Tests
 {
     /// <summary>
-    /// passkeep's jobs through PassInfoKeep itself: its dialogs are answered as a person would.
-    /// The data file lies beside passkeep.exe; each test starts without one and removes it.
-    /// </summary>
-    /// <summary>
     /// Runs the collections by name: passkeep, the server, then the clients, whose windows that
     /// pump on threads of their own stay for the rest of the run.
     /// </summary>
@@ -29,6 +25,10 @@ namespace Tests
         }
     }
 
+    /// <summary>
+    /// passkeep's jobs through PassInfoKeep itself: its dialogs are answered as a person would.
+    /// The data file lies beside passkeep.exe; each test starts without one and removes it.
+    /// </summary>
     [Collection("1 passkeep")]
     public class PasskeepTests : IDisposable
     {
@@ -100,6 +100,12 @@ namespace Tests
             });
         }
 
+        /// <summary>passkeep's own Main, as the program starts.</summary>
+        private static void Main(params string[] args)
+        {
+            typeof(PassInfoKeep).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { args });
+        }
+
         [Fact]
         public void WrongMasterPasswordIsRefusedAndCancelCloses()
         {
@@ -109,18 +115,41 @@ namespace Tests
                 Add(ui, form, "mail", "alice", "s3cret");
                 form.Close();
 
-                // As Main runs it: modal, and ended by the refused password or by Cancel
-                form = new PassInfoKeep(false);
+                // Main returns once the refused password or Cancel has closed the window
                 ui.Then<CheckPass>(f => Ui.Fill(f, "wrong")).Answer(DialogResult.OK);
-                form.ShowDialog();
+                Main();
                 Assert.True(ui.Done);
                 Assert.Contains("Unable to decrypt", ui.Seen.Last());
-                Assert.Empty(Keys(form).Items);
 
-                form = new PassInfoKeep(false);
                 ui.Then<CheckPass>(f => Ui.Press(f, DialogResult.Cancel));
-                form.ShowDialog();
+                Main();
                 Assert.True(ui.Done);
+            });
+        }
+
+        [Fact]
+        public void EscHidesTheWindowInTheTrayAndATrayClickShowsIt()
+        {
+            Ui.Run(ui =>
+            {
+                bool hidden = false, shown = false;
+                ui.Then<CheckPass>(f => Ui.Fill(f, "master")).Then<PassInfoKeep>(f =>
+                {
+                    Ui.Call(f, "ProcessDialogKey", System.Windows.Forms.Keys.Escape);
+                    // looked at once Main's message loop has gone on
+                    Timer later = new Timer { Interval = 300, Enabled = true };
+                    later.Tick += (s, e) =>
+                    {
+                        later.Dispose();
+                        hidden = !f.Visible;
+                        Ui.Call(f, "TrayClick", null, EventArgs.Empty);
+                        shown = f.Visible;
+                        f.Close();
+                    };
+                });
+                Main();
+                Assert.True(hidden, "Esc did not leave passkeep running with its window hidden");
+                Assert.True(shown);
             });
         }
 

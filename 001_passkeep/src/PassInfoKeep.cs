@@ -388,7 +388,7 @@ namespace passkeep
          pf.Icon = new Icon(Assembly.GetExecutingAssembly ().GetManifestResourceStream("passkeep.trayicon.ico"), 16, 16);
 			try 
 			{
-				pf.ShowDialog ();
+				Application.Run (pf);
 			}
 			finally 
 			{
@@ -502,7 +502,7 @@ namespace passkeep
 						   catch (System.Exception)
 						   {
 							   MessageBox.Show ("Unable to decrypt","Error",MessageBoxButtons.OK,MessageBoxIcon.Error);
-							   Close ();
+							   BeginInvoke (new MethodInvoker (Close));
 						   }
 					   }
 					   finally
@@ -522,7 +522,7 @@ namespace passkeep
 					cmbKeys.SelectedIndex = 0;
 			}
 			else
-				Close ();
+				BeginInvoke (new MethodInvoker (Close));
 		}
 
       // Intercepts the WndProc of the hotkey, brings the form to the top and
