@@ -200,6 +200,7 @@ namespace SLC_Client.Gui
             this.MessageTextBox.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
             this.MessageTextBox.ContextMenuStrip = this.contextMenuStrip1;
+            this.MessageTextBox.ContextMenu = null;
             this.MessageTextBox.Location = new System.Drawing.Point(12, 240);
             this.MessageTextBox.Name = "MessageTextBox";
             this.MessageTextBox.Size = new System.Drawing.Size(280, 20);
