@@ -80,6 +80,12 @@ namespace Tests
             return Ui.Call(form, "DecryptFromBase64", ud.user, dec.GetValue(form)) + "/" + Ui.Call(form, "DecryptFromBase64", ud.pass, dec.GetValue(form));
         }
 
+        /// <summary>passkeep's own Main, as the program starts.</summary>
+        private static void Main(params string[] args)
+        {
+            typeof(PassInfoKeep).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { args });
+        }
+
         [Fact]
         public void AddedEntriesAreSavedAndReadBackWithTheSameMasterPassword()
         {
@@ -98,12 +104,6 @@ namespace Tests
                 Assert.Equal("bob/pw3", Entry(form, "bank"));
                 form.Close();
             });
-        }
-
-        /// <summary>passkeep's own Main, as the program starts.</summary>
-        private static void Main(params string[] args)
-        {
-            typeof(PassInfoKeep).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { args });
         }
 
         [Fact]

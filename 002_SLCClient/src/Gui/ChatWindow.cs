@@ -50,18 +50,20 @@ namespace SLC_Client.Gui
         /// </summary>
         public void UpdateChat(string text)
         {
-            if (WholeChatTextBox.InvokeRequired)
-                WholeChatTextBox.Invoke(new UpdateChatCallback(UpdateChat), new object[] { text });
-            else
-                WholeChatTextBox.AppendText(Contact + ": " + text + Environment.NewLine);
+            AppendLine(Contact + ": " + text);
         }
 
         private void Note(string text)
         {
+            AppendLine("NOTE : " + text);
+        }
+
+        private void AppendLine(string line)
+        {
             if (WholeChatTextBox.InvokeRequired)
-                WholeChatTextBox.Invoke(new UpdateChatCallback(Note), new object[] { text });
+                WholeChatTextBox.Invoke(new UpdateChatCallback(AppendLine), new object[] { line });
             else
-                WholeChatTextBox.AppendText("NOTE : " + text + Environment.NewLine);
+                WholeChatTextBox.AppendText(line + Environment.NewLine);
         }
 
         /// <summary>
@@ -73,7 +75,7 @@ namespace SLC_Client.Gui
             if (MessageTextBox.Text.Length == 0)
                 return;
             s.SendMessage("[Chat]<" + Me + ">{" + Contact + "}(" + MessageTextBox.Text + ")");
-            WholeChatTextBox.AppendText(Me + ": " + MessageTextBox.Text + Environment.NewLine);
+            AppendLine(Me + ": " + MessageTextBox.Text);
             MessageTextBox.Clear();
         }
 
