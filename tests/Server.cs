@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -59,10 +60,16 @@ namespace Tests
             thread.Start();
             if (!shown.WaitOne(TimeSpan.FromMinutes(1)))
                 throw new TimeoutException("the server's window did not show");
-            Main.Invoke(new Action(() => ((ToolStripButton)Ui.Field(Main, "btn_onserver")).PerformClick()));
+            Press("btn_onserver");
+            IP = Main.GetLocalIP();
+        }
+
+        /// <summary>Presses the server's Start or Stop button.</summary>
+        public static void Press(string button)
+        {
+            Main.Invoke(new Action(() => ((ToolStripButton)Ui.Field(Main, button)).PerformClick()));
             // its accept loop shows a message box when it is torn down: let the test host end without it
             ((Thread)Ui.Field(Main, "ServerListenerThread")).IsBackground = true;
-            IP = Main.GetLocalIP();
         }
 
         /// <summary>The rows of the server's online list: name, time, address.</summary>
@@ -119,13 +126,14 @@ namespace Tests
         {
             writer.WriteLine(line);
             writer.Flush();
-            // the server reads each line with a new reader: lines must not arrive together
+            // a line at a time, as the programs send them
             Thread.Sleep(300);
         }
 
-        public void Send(string message)
+        /// <summary>Encrypts each message to the server and sends them all in one write.</summary>
+        public void Send(params string[] messages)
         {
-            WriteLine(RSAEncryption.EncryptMessage(message, "ServerPublic"));
+            WriteLine(string.Join(Environment.NewLine, messages.Select(m => RSAEncryption.EncryptMessage(m, "ServerPublic"))));
         }
 
         /// <summary>The next line, decrypted unless it is one of the plain list or refusal lines.</summary>

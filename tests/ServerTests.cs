@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using SLC_SERVER;
 using SLC_SERVER.Settings;
@@ -41,6 +45,40 @@ namespace Tests
         }
 
         [Fact]
+        public void NoClientKeepsOthersFromSigningInAndAFailedOneIsDropped()
+        {
+            // nothing listens for this one's key on 6125: the server drops it and goes on
+            using (TcpClient noKey = new TcpClient(Server.IP, Server.Port))
+            {
+                noKey.ReceiveTimeout = 20000;
+                StreamWriter writer = new StreamWriter(noKey.GetStream());
+                writer.WriteLine("[Key]");
+                writer.Flush();
+                Assert.Null(new StreamReader(noKey.GetStream()).ReadLine());
+            }
+            using (TcpClient silent = new TcpClient(Server.IP, Server.Port))
+            {
+                Task<Peer> bob = Task.Run(() => new Peer("bob", "pb"));
+                Assert.True(bob.Wait(TimeSpan.FromSeconds(30)), "a client that sends nothing keeps bob waiting");
+                using (bob.Result)
+                    Assert.StartsWith("[OnlineClients]", bob.Result.FirstLine);
+            }
+        }
+
+        [Fact]
+        public void StopEndsTheConnectionsAndStartListensAgain()
+        {
+            Peer alice = new Peer("alice", "pa");
+            Server.Press("btn_offserver");
+            Assert.Null(alice.Read());
+            Assert.Empty(Server.Online());
+            Assert.Throws<SocketException>(() => new TcpClient(Server.IP, Server.Port));
+            Server.Press("btn_onserver");
+            using (Peer again = new Peer("alice", "pa"))
+                Assert.Equal("[OnlineClients][OfflineClients],bob,carol,dave", again.FirstLine);
+        }
+
+        [Fact]
         public void ChatIsRelayedToOnlineUsersAndKeptForOfflineOnes()
         {
             using (Peer alice = new Peer("alice", "pa"))
@@ -49,11 +87,19 @@ namespace Tests
                 alice.Read();
                 alice.Send("[Chat]<alice>{bob}(hello bob)");
                 Assert.Equal("[Chat][alice](hello bob)", bob.Read());
+                // lines that arrive together
+                alice.Send("[Chat]<alice>{bob}(one)", "[Chat]<alice>{bob}(two)");
+                Assert.Equal("[Chat][alice](one)", bob.Read());
+                Assert.Equal("[Chat][alice](two)", bob.Read());
 
                 alice.Send("[Chat]<alice>{carol}(see you)");
                 alice.Send("[Chat]<alice>{carol}(later)");
                 string kept = Server.Data + "/Offline/carol/alice.txt";
                 Ui.WaitFor(() => File.Exists(kept));
+                // carol leaves before they could be sent: they stay for her next sign-in
+                new Peer("carol", "pc").Dispose();
+                Thread.Sleep(5000);
+                Assert.True(File.Exists(kept));
                 using (Peer carol = new Peer("carol", "pc"))
                 {
                     Assert.Equal("[Chat][alice](see you)", carol.Read());
@@ -98,6 +144,54 @@ namespace Tests
             });
             Assert.False(new UserManager().IsUserExist("erin", "pe"));
             Assert.True(new UserManager().IsUserExist("dave", "pd"));
+        }
+
+        [Fact]
+        public void UsersDatKeepsOneAccountANameAndIsNotOverwrittenWhenUnreadable()
+        {
+            string file = Server.Data + "/users.dat";
+            byte[] saved = File.ReadAllBytes(file);
+            try
+            {
+                Ui.Run(ui =>
+                {
+                    UserData again = new UserData();
+                    again.SetAllUserData("alice", "other", "127.0.0.1", DateTime.Now.ToString());
+                    ui.Answer(DialogResult.OK);
+                    Assert.False(new UserManager().AddUser(again));
+                    Assert.StartsWith("User Already Exist: ", ui.Seen.Single());
+
+                    File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
+                    ui.Answer(DialogResult.OK);
+                    Assert.Empty(new UserManager().GetAllUsers());
+                    Assert.StartsWith("Users: Unable to read", ui.Seen.Last());
+                    Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(file));
+                });
+            }
+            finally
+            {
+                File.WriteAllBytes(file, saved);
+            }
+        }
+
+        [Fact]
+        public void FileKeysAreRandomAndAFailedFileEncryptionReturns()
+        {
+            // the 16 bytes of a key take far more values than letters and digits do
+            RSAEncryption rsa = new RSAEncryption();
+            byte[] bytes = Enumerable.Range(0, 32).SelectMany(i => Encoding.Unicode.GetBytes(rsa.GetAESKey())).ToArray();
+            Assert.Equal(512, bytes.Length);
+            Assert.True(bytes.Distinct().Count() > 128);
+
+            Ui.Run(ui =>
+            {
+                ui.Answer(DialogResult.OK).Answer(DialogResult.OK);
+                bool? sent = null;
+                new Thread(() => sent = rsa.EncryptFile(Server.Data + "/Settings/Settings.dat", "nobody")).Start();
+                Ui.WaitFor(() => sent != null, 40);
+                Assert.False(sent.Value);
+                Assert.Equal("Error: Encryption faild!", ui.Seen[0]);
+            });
         }
 
         [Fact]

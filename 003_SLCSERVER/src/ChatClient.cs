@@ -21,9 +21,9 @@ namespace SLC_SERVER
             {
                 tcpClient = client;
                 UserName = UsrName;
+                s = Server;
                 MessageRecieverThread = new Thread(new ThreadStart(ReceiveMessages));
                 MessageRecieverThread.Start();
-                s = Server;
             }
 
             private void OfflineMessagesCheck()
@@ -38,17 +38,20 @@ namespace SLC_SERVER
                         {
                             string OFrom = Path.GetFileNameWithoutExtension(s);
                             StreamReader sr = new StreamReader(s);
+                            bool Sent = true;
                             do
                             {
                                 string MsgToSend = sr.ReadLine();
                                 MsgToSend = "[Chat][" + OFrom + "](" + MsgToSend + ")";
                                 Thread.Sleep(2000);
-                                SendMessage(tcpClient, MsgToSend, UserName);
+                                Sent &= SendMessage(tcpClient, MsgToSend, UserName);
 
                             }
                             while (sr.Peek() != -1);
                             sr.Close();
-                            File.Delete(s);
+                            // Messages that could not be sent stay for the next sign-in
+                            if (Sent)
+                                File.Delete(s);
                         }
                     }
                 }
@@ -58,8 +61,8 @@ namespace SLC_SERVER
 
             // The main function which sends the messages between the clients
             // we need the client object which we craeted right over to get ahold of the streal in order to be able to write the message
-            // then we call flush so the buffered message is written to the stream
-            public void SendMessage(TcpClient tcpClient , string MessageToSend , string Recieve)
+            // then we call flush so the buffered message is written to the stream; returns whether it was sent
+            public bool SendMessage(TcpClient tcpClient , string MessageToSend , string Recieve)
             {
                 try
                 {
@@ -68,11 +71,12 @@ namespace SLC_SERVER
                     MessageToSend = RSAEncryption.EncryptMessage(MessageToSend, Recieve);
                     clientStreamWriter.WriteLine(MessageToSend);
                     clientStreamWriter.Flush();
-      
+                    return true;
                 }
                 catch (Exception e)
                 {
                     Console.WriteLine("Server...Send.." + e.ToString());
+                    return false;
                 }
             }
 
@@ -82,61 +86,26 @@ namespace SLC_SERVER
                 try
                 {
                     streamReader = new StreamReader(tcpClient.GetStream());
-                    string ClientData = null;
-                    string ToWho = null;
-                    string FromWho = null;
-                    string Msg = null;
-                    string ClientMsg = null;
+                    // One reader for the whole connection: a line at a time until it ends
+                    while (true)
+                    {
+                        string ClientData = null;
+                        string ToWho = null;
+                        string FromWho = null;
+                        string Msg = null;
+                        string ClientMsg = null;
                     
-                    ClientData = streamReader.ReadLine();
-                    ClientData = RSAEncryption.DecryptMessage(ClientData);
+                        ClientData = streamReader.ReadLine();
+                        ClientData = RSAEncryption.DecryptMessage(ClientData);
 
-                    if (ClientData.Equals("[PKey]"))
-                    {
-                        Thread PKeyIncThread = new Thread(new ThreadStart(this.RecieveKey));
-                        PKeyIncThread.Start();
-                        Thread.Sleep(1000);
-                    }
-
-                    if (ClientData.StartsWith("[Chat]"))
-                    {
-                        ToWho = ClientData.Substring(7, ClientData.IndexOf(">{") - 7);
-                        FromWho = ClientData.Substring(ClientData.IndexOf(">{") + 1 + 1, ClientData.IndexOf("}(") - ClientData.IndexOf(">{") - 2);
-                        Msg = ClientData.Substring(ClientData.IndexOf("}(") + 1 + 1, ClientData.Length - 3 - ClientData.IndexOf("}("));
-
-                        ClientMsg = ClientData.Substring(0, 6) + "[" + ToWho + "](" + Msg + ")";
-
-                        TcpClient d = SLC_MAIN.GetTcpClient(FromWho);
-                        if (d != null)
+                        if (ClientData.Equals("[PKey]"))
                         {
-                            SendMessage(d, ClientMsg, FromWho);
+                            Thread PKeyIncThread = new Thread(new ThreadStart(this.RecieveKey));
+                            PKeyIncThread.Start();
+                            Thread.Sleep(1000);
                         }
-                        else
-                        {
-                            if (d == null)
-                            {
-                                string OfflineBase = Application.StartupPath + "\\Data\\Offline";
-                                string UserDir = OfflineBase + "\\" + FromWho;
-                                string UserPath = UserDir + "\\" + ToWho + ".txt";
-                                if (IsInsideFolder(OfflineBase, UserDir) && IsInsideFolder(UserDir, UserPath))
-                                {
-                                    if (!Directory.Exists(UserDir))
-                                    {
-                                        Directory.CreateDirectory(UserDir);
-                                    }
-                                    FileStream OfflineFs = new FileStream(UserPath, FileMode.Append);
-                                    StreamWriter os = new StreamWriter(OfflineFs);
-                                    os.WriteLine(Msg);
-                                    os.Close();
-                                    OfflineFs.Close();
-                                }
-                            }
 
-                        }
-                    }
-                    else
-                    {
-                        if (ClientData.StartsWith("[File]"))
+                        if (ClientData.StartsWith("[Chat]"))
                         {
                             ToWho = ClientData.Substring(7, ClientData.IndexOf(">{") - 7);
                             FromWho = ClientData.Substring(ClientData.IndexOf(">{") + 1 + 1, ClientData.IndexOf("}(") - ClientData.IndexOf(">{") - 2);
@@ -149,50 +118,87 @@ namespace SLC_SERVER
                             {
                                 SendMessage(d, ClientMsg, FromWho);
                             }
+                            else
+                            {
+                                if (d == null)
+                                {
+                                    string OfflineBase = Application.StartupPath + "\\Data\\Offline";
+                                    string UserDir = OfflineBase + "\\" + FromWho;
+                                    string UserPath = UserDir + "\\" + ToWho + ".txt";
+                                    if (IsInsideFolder(OfflineBase, UserDir) && IsInsideFolder(UserDir, UserPath))
+                                    {
+                                        if (!Directory.Exists(UserDir))
+                                        {
+                                            Directory.CreateDirectory(UserDir);
+                                        }
+                                        FileStream OfflineFs = new FileStream(UserPath, FileMode.Append);
+                                        StreamWriter os = new StreamWriter(OfflineFs);
+                                        os.WriteLine(Msg);
+                                        os.Close();
+                                        OfflineFs.Close();
+                                    }
+                                }
+
+                            }
                         }
                         else
                         {
-                            if (ClientData.StartsWith("[SendFile-"))
+                            if (ClientData.StartsWith("[File]"))
                             {
-                                int SecMark1Pos = ClientData.IndexOf("]<");
-                                int SecMark2Pos = ClientData.IndexOf("*$*");
-                                string FileName = ClientData.Substring(10, SecMark2Pos - 10);
-                                ToWho = ClientData.Substring(SecMark1Pos + 2, ClientData.IndexOf(">{") - (ClientData.IndexOf("]<") + 2));
-                                FromWho = ClientData.Substring(ClientData.IndexOf(">{") + 2, ClientData.Length - 1 - (ClientData.IndexOf(">{") + 2));
-                                string KeyPath = Application.StartupPath + "\\Data\\Keys\\" + ToWho + ".xml";
-                                if (IsInsideFolder(Application.StartupPath + "\\Data\\Keys", KeyPath))
+                                ToWho = ClientData.Substring(7, ClientData.IndexOf(">{") - 7);
+                                FromWho = ClientData.Substring(ClientData.IndexOf(">{") + 1 + 1, ClientData.IndexOf("}(") - ClientData.IndexOf(">{") - 2);
+                                Msg = ClientData.Substring(ClientData.IndexOf("}(") + 1 + 1, ClientData.Length - 3 - ClientData.IndexOf("}("));
+
+                                ClientMsg = ClientData.Substring(0, 6) + "[" + ToWho + "](" + Msg + ")";
+
+                                TcpClient d = SLC_MAIN.GetTcpClient(FromWho);
+                                if (d != null)
                                 {
-                                    StreamReader sr = new StreamReader(KeyPath);
-                                    string p = sr.ReadToEnd();
-                                    sr.Close();
-                                    TcpClient d = SLC_MAIN.GetTcpClient(FromWho);
-                                    string Msg2Send = "[SendFile]<" + FileName + ">{" + ToWho + "}(" + ClientData.Substring(SecMark2Pos + 3, SecMark1Pos - (SecMark2Pos + 3)) + ")|" + p;
-                                    if (d != null)
-                                    {
-                                        SendMessage(d, Msg2Send, FromWho);
-                                    }
+                                    SendMessage(d, ClientMsg, FromWho);
                                 }
                             }
                             else
                             {
-                                if (ClientData.Equals("[SignOff]"))
+                                if (ClientData.StartsWith("[SendFile-"))
                                 {
-                                    Disconnect();
+                                    int SecMark1Pos = ClientData.IndexOf("]<");
+                                    int SecMark2Pos = ClientData.IndexOf("*$*");
+                                    string FileName = ClientData.Substring(10, SecMark2Pos - 10);
+                                    ToWho = ClientData.Substring(SecMark1Pos + 2, ClientData.IndexOf(">{") - (ClientData.IndexOf("]<") + 2));
+                                    FromWho = ClientData.Substring(ClientData.IndexOf(">{") + 2, ClientData.Length - 1 - (ClientData.IndexOf(">{") + 2));
+                                    string KeyPath = Application.StartupPath + "\\Data\\Keys\\" + ToWho + ".xml";
+                                    if (IsInsideFolder(Application.StartupPath + "\\Data\\Keys", KeyPath))
+                                    {
+                                        StreamReader sr = new StreamReader(KeyPath);
+                                        string p = sr.ReadToEnd();
+                                        sr.Close();
+                                        TcpClient d = SLC_MAIN.GetTcpClient(FromWho);
+                                        string Msg2Send = "[SendFile]<" + FileName + ">{" + ToWho + "}(" + ClientData.Substring(SecMark2Pos + 3, SecMark1Pos - (SecMark2Pos + 3)) + ")|" + p;
+                                        if (d != null)
+                                        {
+                                            SendMessage(d, Msg2Send, FromWho);
+                                        }
+                                    }
                                 }
-                            }
+                                else
+                                {
+                                    if (ClientData.Equals("[SignOff]"))
+                                    {
+                                        Disconnect();
+                                    }
+                                }
       
+                            }
+
                         }
+                        if (Flag == 0)
+                        {
 
+                            Thread OfflineMessagesThread = new Thread(new ThreadStart(OfflineMessagesCheck));
+                            OfflineMessagesThread.Start();
+                            Flag = 1;
+                        }
                     }
-                    streamReader = null;
-                    if (Flag == 0)
-                    {
-
-                        Thread OfflineMessagesThread = new Thread(new ThreadStart(OfflineMessagesCheck));
-                        OfflineMessagesThread.Start();
-                        Flag = 1;
-                    }
-                    ReceiveMessages();
                 }
                 catch
                 {

@@ -49,12 +49,12 @@ namespace SLC_SERVER
         {
             return min + SecureRandom(max - min);
         }
+        // Eight random characters below the surrogates: their 16 bytes (UnicodeEncoding) are the AES key and IV
         public string GetAESKey()
         {
             StringBuilder builder = new StringBuilder();
-            builder.Append(this.RandomString(2, true));
-            builder.Append(this.RandomNumber(0x3e8, 0x270f));
-            builder.Append(this.RandomString(2, false));
+            for (int i = 0; i < 8; i++)
+                builder.Append((char)SecureRandom(0xD800));
             return builder.ToString();
         } 
         #endregion
@@ -213,7 +213,7 @@ namespace SLC_SERVER
             do
             {
                 Thread.Sleep(10000);
-            } while (!Done);
+            } while (!Done && et.IsAlive);
             return Done;
 
         }
@@ -329,10 +329,7 @@ namespace SLC_SERVER
                 RijndaelManaged DRs = new RijndaelManaged();
                 CryptoStream cs = new CryptoStream(inFile, DRs.CreateDecryptor(c, c), CryptoStreamMode.Read);
 
-                // Once we have the cipher and the key delete the encrypted file
-                File.Delete(filePath);
-
-                FileStream outFile = new FileStream(filePath, FileMode.Create);
+                MemoryStream outFile = new MemoryStream();
 
                 int position;
 
@@ -341,6 +338,10 @@ namespace SLC_SERVER
                 outFile.Close();
                 cs.Close();
                 inFile.Close();
+
+                // Once the whole file is decrypted it takes the place of the encrypted file
+                File.Delete(filePath);
+                File.WriteAllBytes(filePath, outFile.ToArray());
                 File.Delete(Application.StartupPath + "\\Data\\Temp\\" + FileName + ".slc");
                 MessageBox.Show("Everything is OK", "OK");
 
@@ -348,6 +349,7 @@ namespace SLC_SERVER
             catch (Exception e)
             {
                 MessageBox.Show("----" + e.Message + e.Source + e.InnerException + "=====");
+                return false;
             }
             return true;
         } 

@@ -22,12 +22,10 @@ namespace SLC_SERVER
         private IPAddress IPAdd;
         private String PCName;
         private String LocalIP;
-        private String UserName;
         private TcpListener Listener;
         private TcpClient tcpClient;
         private bool IsServerListening;
         private Thread ServerListenerThread;
-        private System.IO.StreamReader srReceiver;
         private UserManager userManager;
         private System.Windows.Forms.MenuStrip menuStrip1;
         private System.Windows.Forms.ToolStripMenuItem fileToolStripMenuItem;
@@ -110,8 +108,8 @@ namespace SLC_SERVER
             //Get the Client ip that will be use to send him the server public key
             String ClientIP = tcpClient.Client.RemoteEndPoint.ToString().
             Substring(0, tcpClient.Client.RemoteEndPoint.ToString().IndexOf(":"));
-            // Create a new stream reader
-            srReceiver = new System.IO.StreamReader(tcpClient.GetStream());
+            // Create a new stream reader (each client is authenticated on its own thread)
+            System.IO.StreamReader srReceiver = new System.IO.StreamReader(tcpClient.GetStream());
             //// Create a stream writer to send message for the fail the login or success
             System.IO.StreamWriter swReceiver = new System.IO.StreamWriter(tcpClient.GetStream());
             //// Now read from the clients login the username and password
@@ -150,7 +148,7 @@ namespace SLC_SERVER
                 if (Split < 7)
                     return false;
                 String Password = Renew.Substring(Split + 1, Renew.Length - Split - 1);
-                UserName = Renew.Substring(7, Split - 7);
+                String UserName = Renew.Substring(7, Split - 7);
                 String IPEndPoint = tcpClient.Client.RemoteEndPoint.ToString();
 
                 // Create Instance of the UserManager Class that checks for the data.
@@ -237,8 +235,13 @@ namespace SLC_SERVER
                 }
                 //after all this initializations we send the both text to the clients with writeline function
                 //that will add the new line "\r\n" to the end of the text
-                sendList.WriteLine(OnlineClient+offlineclient);
-                sendList.Flush();
+                try
+                {
+                    sendList.WriteLine(OnlineClient+offlineclient);
+                    sendList.Flush();
+                }
+                //a client whose connection has ended is dropped by its own ChatClient; the others still get the list
+                catch (IOException) { }
                 //pass the userlist stream to the nii to release it from the memory
                 sendList = null;
             }
@@ -306,9 +309,13 @@ namespace SLC_SERVER
                         // increment the offlineclient  with the username and ","
                         offlineclient =  offlineclient + "," + Username;
                 }
-                // Send the onlinclient and offlinecclient to the user
-                Sendlist.WriteLine(OnlineClient+offlineclient);
-                Sendlist.Flush();
+                // Send the onlinclient and offlinecclient to the user, unless its connection has ended
+                try
+                {
+                    Sendlist.WriteLine(OnlineClient+offlineclient);
+                    Sendlist.Flush();
+                }
+                catch (IOException) { }
                 // release the streamwriter  Sendlist from the memory
                 Sendlist = null;
             }
@@ -344,17 +351,33 @@ namespace SLC_SERVER
                 {
                     // Get the client that is sending message
                     tcpClient = Listener.AcceptTcpClient();
-                    //Wait for authentication
-                    if (AuthenticateClient(tcpClient) == true)
+                    TcpClient Client = tcpClient;
+                    //Wait for authentication on a thread of its own, so that no client waits for another
+                    new Thread(() =>
                     {
-                        ChatClient DesChat = new ChatClient(tcpClient, UserName, this);
-                    }
+                        try
+                        {
+                            if (AuthenticateClient(Client) == true)
+                            {
+                                ChatClient DesChat = new ChatClient(Client, (String)OnlineClients[Client], this);
+                            }
+                            else
+                                Client.Close();
+                        }
+                        //a client that leaves during authentication ends only its own connection
+                        catch (Exception)
+                        {
+                            Client.Close();
+                        }
+                    }).Start();
                     tcpClient = null;
                 }
             }
             catch (Exception Ex)
             {
-                 MessageBox.Show(Ex.Message);
+                 // Stop ends the loop on purpose
+                 if (IsServerListening)
+                     MessageBox.Show(Ex.Message);
             }
        }
         /// <summary>
@@ -365,8 +388,9 @@ namespace SLC_SERVER
             if (IsServerListening == true)
             {
                 IsServerListening = false;
-                ListViewOnlineUser.Clear();
-                Environment.Exit(Environment.ExitCode);
+                ListViewOnlineUser.Items.Clear();
+                foreach (TcpClient Client in new ArrayList(OnlineClients.Keys))
+                    Client.Close();
                 Listener.Stop();
                 ServerListenerThread.Abort();
                 this.Refresh();

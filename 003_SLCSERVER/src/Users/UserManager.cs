@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace SLC_SERVER.Users
@@ -29,16 +30,18 @@ namespace SLC_SERVER.Users
                 {
                     Users = new ArrayList();
                 }
-                catch
+                catch (Exception e)
                 {
+                    // The file stays as it is: an unreadable list is not saved over the users in it
                     Users = new ArrayList();
-                    BinarySerialization.Serialize(DataFile, Users);
+                    MessageBox.Show("Unable to read " + DataFile + ": " + e.Message,
+                             "Users", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
         }
         public bool AddUser(UserData User)
         {
-            if (!IsUserExist(User.GetUserName(),  User.GetPassword()))
+            if (!Users.Cast<UserData>().Any(userData => userData.GetUserName() == User.GetUserName()))
             {             
                 User.SetPassword(EncryptorDecryptor.Encrypt(User.GetPassword()));                
                 Users.Add(User);
