@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using SLC_Client;
 using SLC_Client.Gui;
@@ -109,7 +112,7 @@ namespace Tests
 
         /// <summary>
         /// The clients' jobs in one flow: every window that an incoming line opens keeps its own
-        /// thread pumping for good (UsersWindow.UpdateChat), and Mono's X11 windows of several
+        /// thread pumping until it is closed (UsersWindow.UpdateChat), and Mono's X11 windows of several
         /// threads race, so the flow opens as few as it can, and shows the file dialogs first.
         /// </summary>
         [Fact]
@@ -162,11 +165,22 @@ namespace Tests
                 Assert.Contains("File Name : offer.bin " + Environment.NewLine + "Size : 5000 bytes", ui.Seen[seen + 1]);
                 Assert.Equal(new[] { "Everything is OK", "Everything is OK" }, ui.Seen.Skip(seen + 4).Select(t => t.Substring(t.IndexOf(": ") + 2)));
                 Assert.Contains("'offer.bin' was sent to bob", toBob.WholeChatTextBox.Text);
+                // an offer that bob accepts, then cancels where to save it: no answer goes back
+                ui.Answer(DialogResult.Yes).Then(f => f.GetType().Name == "DialogForm", f => Ui.Press(f, DialogResult.Cancel));
+                alice.Main.SendMessage("[File]<alice>{bob}(offer.bin Size : 5000 bytes.)");
+                Ui.WaitFor(() => ui.Done);
+                Thread.Sleep(2000);
+                Assert.DoesNotContain("being now recieved", bob.Chat("alice").WholeChatTextBox.Text);
 
                 Type(toBob, "hello bob");
                 toBob.button1.PerformClick();
                 Assert.Contains("alice: hello bob", toBob.WholeChatTextBox.Text);
                 Assert.Equal("alice- Conversation", bob.WaitForChat("alice", "alice: hello bob").Text);
+                // the thread that opened bob's window for alice ends when it is closed
+                ChatWindow fromAlice = bob.Chat("alice");
+                Thread pump = (Thread)fromAlice.Invoke(new Func<Thread>(() => Thread.CurrentThread));
+                fromAlice.BeginInvoke(new Action(fromAlice.Close));
+                Ui.WaitFor(() => !pump.IsAlive && !bob.Contacts.OpenedChatWindowArray.Contains("alice"));
 
                 Client carol = Client.SignIn("carol", "pc");
                 Assert.Equal("Online(2)[alice,bob] Offline(1)[dave]", carol.Tree());
@@ -176,6 +190,30 @@ namespace Tests
                 bob.SignOff();
                 Ui.WaitFor(() => alice.Tree() == "Online(0)[] Offline(3)[bob,carol,dave]");
                 alice.SignOff();
+            });
+        }
+
+        [Fact]
+        public void FileKeysAreRandomAndAFileThatDoesNotDecryptIsKept()
+        {
+            // the 16 bytes of a key take far more values than letters and digits do
+            byte[] bytes = Enumerable.Range(0, 32).SelectMany(i => Encoding.Unicode.GetBytes(RSAEncryption.GetAESKey())).ToArray();
+            Assert.Equal(512, bytes.Length);
+            Assert.True(bytes.Distinct().Count() > 128);
+
+            string file = Path.Combine(Path.GetTempPath(), "received.bin");
+            Ui.Run(ui =>
+            {
+                // a file key for us, then data that is not whole AES blocks
+                RSAEncryption.GenerateKeys(1024);
+                RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
+                rsa.FromXmlString(File.ReadAllText(Server.Data + "/Keys/MinePublic.xml"));
+                byte[] cut = new byte[4999].Concat(rsa.Encrypt(new byte[16], false)).ToArray();
+                File.WriteAllBytes(file, cut);
+                ui.Answer(DialogResult.OK);
+                Assert.False(RSAEncryption.DecryptFile(file));
+                Assert.Equal(cut, File.ReadAllBytes(file));
+                Assert.StartsWith(": ----", ui.Seen.Last());
             });
         }
     }

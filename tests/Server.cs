@@ -69,7 +69,8 @@ namespace Tests
         {
             Main.Invoke(new Action(() => ((ToolStripButton)Ui.Field(Main, button)).PerformClick()));
             // its accept loop shows a message box when it is torn down: let the test host end without it
-            ((Thread)Ui.Field(Main, "ServerListenerThread")).IsBackground = true;
+            if (button == "btn_onserver")
+                ((Thread)Ui.Field(Main, "ServerListenerThread")).IsBackground = true;
         }
 
         /// <summary>The rows of the server's online list: name, time, address.</summary>

@@ -16,6 +16,8 @@ namespace Tests
     internal sealed class Ui
     {
         private readonly Queue<Tuple<Func<Form, bool>, Action<Form>>> steps = new Queue<Tuple<Func<Form, bool>, Action<Form>>>();
+        // forms of other threads acted on that still show: they may take a while to close
+        private readonly List<Form> acting = new List<Form>();
         public readonly List<string> Seen = new List<string>();
 
         public static void Run(Action<Ui> body)
@@ -66,15 +68,19 @@ namespace Tests
         {
             if (steps.Count == 0)
                 return;
+            acting.RemoveAll(f => !f.Visible);
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
-                if (form.Visible && steps.Peek().Item1(form))
+                if (form.Visible && !acting.Contains(form) && steps.Peek().Item1(form))
                 {
                     Seen.Add(form.Text + ": " + (form.GetType().Name == "MessageBoxForm" ? Field(form, "msgbox_text") : string.Join(" ", All<Control>(form).Select(c => c.Text))));
                     Action<Form> act = steps.Dequeue().Item2;
                     // a form of another thread is worked on its own thread
                     if (form.InvokeRequired)
+                    {
+                        acting.Add(form);
                         form.BeginInvoke(new Action(() => act(form)));
+                    }
                     else
                         act(form);
                     return;

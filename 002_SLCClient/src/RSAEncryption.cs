@@ -44,12 +44,12 @@ namespace SLC_Client
         {
             return min + (int)Math.Floor((max - min) * NextDouble());
         }
+        // Eight random characters below the surrogates: their 16 bytes (UnicodeEncoding) make a full AES key
         public static string GetAESKey()
         {
             StringBuilder key = new StringBuilder();
-            key.Append(RandomString(2, true));
-            key.Append(RandomNumber(1000, 9999));
-            key.Append(RandomString(2, false));
+            for (int i = 0; i < 8; i++)
+                key.Append((char)Math.Floor(0xD800 * NextDouble()));
             return key.ToString();
         }
         public static void GenerateKeys(int KeySize)
@@ -240,9 +240,7 @@ namespace SLC_Client
                 RijndaelManaged aesManaged = new RijndaelManaged();
 
                 CryptoStream cs = new CryptoStream(fs, aesManaged.CreateDecryptor(key, key), CryptoStreamMode.Read);
-                //Delete selected file
-                File.Delete(filePath);
-                FileStream Output = new FileStream(filePath, FileMode.Create);
+                MemoryStream Output = new MemoryStream();
                 int data;
                 while ((data = cs.ReadByte()) != -1)
                 {
@@ -251,12 +249,16 @@ namespace SLC_Client
                 Output.Close();
                 cs.Close();
                 fs.Close();
+                //Replace the selected file once all of it is decrypted
+                File.Delete(filePath);
+                File.WriteAllBytes(filePath, Output.ToArray());
                 File.Delete(Application.StartupPath + "\\Data\\Temp\\" + a + ".slc");
                 MessageBox.Show("Everything is OK", "OK");
             }
             catch (Exception e)
             {
                 MessageBox.Show("----"+e.Message + e.Source + e.InnerException + "=====");
+                return false;
             }
             return true;
             

@@ -137,7 +137,7 @@ namespace SLC_Client
 
         /// <summary>
         /// [Chat][sender](text) and [File][sender](offer) go to UsersWindow.UpdateChat, [SendFile]
-        /// to UsersWindow.SendFile, each on a new thread, which a new chat window keeps pumping
+        /// to UsersWindow.SendFile, each on a new thread, which a new chat window keeps pumping until it is closed
         /// </summary>
         private void Dispatch(string Message)
         {

@@ -318,8 +318,8 @@ namespace SLC_Client.Gui
                         ChatWin.Show();
                         ChatWin.SetObj(s);
                         ChatWin.UpdateChat(Message.Substring(6, Message.Length - 6));
-                        while (true)
-                            Application.DoEvents();
+                        // This thread runs the new window until it is closed
+                        Application.Run(ChatWin);
                     }
                     catch (Exception Ex)
                     {
@@ -349,8 +349,10 @@ namespace SLC_Client.Gui
                             {
                                 string FilePath = RecieveFile(FileName);
                                 // The reply has the form "[SendFile-<name>*$*<chosen path>]<local
-                                // user>{sender}". It is sent only after the user accepts and the
-                                // save dialog has been answered.
+                                // user>{sender}". It is sent only after the user accepts and picks
+                                // where to save the file; a cancelled save dialog sends nothing.
+                                if (FilePath == null)
+                                    return;
                                 string TransmitMessage = "[SendFile-" + FileName + "*$*" + FilePath + "]<" + Text + ">{" + Sender + "}";
                                 s.SendMessage(TransmitMessage);
                                 if (!OpenedChatWindowArray.ContainsKey(Sender))
@@ -360,8 +362,7 @@ namespace SLC_Client.Gui
                                     ChatWin.Show();
                                     ChatWin.SetObj(s);
                                     ChatWin.WholeChatTextBox.AppendText(Environment.NewLine + "NOTE : You Accepted '" + FileName + "' From " + Sender + ", Which is being Recieved");
-                                    while (true)
-                                        Application.DoEvents();
+                                    Application.Run(ChatWin);
                                 }
                                 else
                                 {
@@ -442,12 +443,13 @@ namespace SLC_Client.Gui
                     ChatWin.Show();
                     ChatWin.SetObj(s);
                     ChatWin.SendFile(Filename, IP, Port);
-                    while (true)
-                        Application.DoEvents();
+                    Application.Run(ChatWin);
                 }
             }
-            catch
-            { }
+            catch (Exception Ex)
+            {
+                MessageBox.Show(Ex.Message);
+            }
         }
 
         /// <summary>
