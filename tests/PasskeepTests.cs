@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Drawing;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using passkeep;
 using Xunit;
@@ -173,6 +175,32 @@ namespace Tests
 
                 form = Open(ui, "master");
                 Assert.Equal(new[] { "mail" }, Keys(form).Items.Cast<string>());
+                form.Close();
+            });
+        }
+
+        [DllImport("libX11.so.6")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+
+        [DllImport("libX11.so.6")]
+        private static extern int XFetchName(IntPtr display, IntPtr window, out IntPtr name);
+
+        [Fact]
+        public void SendButtonReleasedOverAnotherWindowGivesItThePassword()
+        {
+            Ui.Run(ui =>
+            {
+                PassInfoKeep form = Open(ui, "master");
+                Add(ui, form, "mail", "alice", "s3cret");
+                Form target = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(10, 10), Size = new Size(120, 80) };
+                target.Show();
+                Application.DoEvents();
+                Cursor.Position = new Point(60, 50);
+                Ui.Call(form, "btnSend_MouseUp", Ui.Field(form, "btnSend"), new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                IntPtr name;
+                XFetchName(XOpenDisplay(IntPtr.Zero), (IntPtr)Ui.Call(form, "FindTargetWindow", Cursor.Position), out name);
+                Assert.Equal("s3cret", Marshal.PtrToStringAnsi(name));
+                target.Close();
                 form.Close();
             });
         }
