@@ -392,6 +392,8 @@ namespace SLC_SERVER
                 foreach (TcpClient Client in new ArrayList(OnlineClients.Keys))
                     Client.Close();
                 Listener.Stop();
+                // the stopped listener ends its loop; an abort is left only for a loop that has not ended
+                ServerListenerThread.Join(1000);
                 ServerListenerThread.Abort();
                 this.Refresh();
                 ServerStatusLabel.Text = "Status : Not Listening";
