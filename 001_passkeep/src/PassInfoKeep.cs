@@ -69,19 +69,19 @@ namespace passkeep
 		private static extern int GetBkColor (IntPtr hdc);  
 
 		[DllImport("user32.dll", SetLastError=false)]
-		private static extern bool GetWindowRect (IntPtr hWnd, out SeqRect rect);
+		private static extern bool GetWindowRect (IntPtr hWnd, out RECT rect);
 
 		[DllImport("user32.dll", SetLastError=false)]
-		private static extern bool ScreenToClient (IntPtr hWnd, ref SeqPoint pt);
+		private static extern bool ScreenToClient (IntPtr hWnd, ref POINT pt);
 
 		[DllImport("user32.dll", SetLastError=false)]
 		private static extern IntPtr GetParent (IntPtr hWnd);
 
 		[DllImport("user32.dll", SetLastError=false)]
-		private static extern IntPtr WindowFromPoint (SeqPoint pt);
+		private static extern IntPtr WindowFromPoint (POINT pt);
 
 		[DllImport("user32.dll", SetLastError=false)]
-		private static extern IntPtr RealChildWindowFromPoint (IntPtr hWndParent, SeqPoint Point);
+		private static extern IntPtr RealChildWindowFromPoint (IntPtr hWndParent, POINT Point);
 
 		[DllImport("user32.dll", CharSet=CharSet.Auto, SetLastError=false, ThrowOnUnmappableChar=true)] 
 		private static extern bool SendMessage (IntPtr hWnd, int msg, int wParam, IntPtr lParam);
@@ -472,7 +472,7 @@ namespace passkeep
                         finally
                         {
                            if (cs != null)
-                              ((IDisposable)cs).Dispose ();
+                              cs.Dispose ();
                         }
 						      //
 						      memStream.Position = 0;
@@ -495,7 +495,7 @@ namespace passkeep
 						      finally
 						      {
 						         if (tr != null)
-                              ((IDisposable)tr).Dispose ();
+                              tr.Dispose ();
 						      }
 						      memStream.Close();
 						   }
@@ -513,7 +513,7 @@ namespace passkeep
 					finally
 					{
 						if (stream != null)
-							((IDisposable)stream).Dispose ();
+							stream.Dispose ();
 					}
 				}
 				foreach (DictionaryEntry de in id2pass)
@@ -583,13 +583,13 @@ namespace passkeep
 					finally
 					{
 						if (tw != null)
-							((IDisposable)tw).Dispose ();
+							tw.Dispose ();
 					}
 				}
 				finally
 				{
 					if (memStream != null)
-						((IDisposable)memStream).Dispose ();
+						memStream.Dispose ();
 				}
 			}
 		}
@@ -622,13 +622,13 @@ namespace passkeep
 				finally
 				{
 					if (tw != null)
-						((IDisposable)tw).Dispose ();
+						tw.Dispose ();
 				}
 			}
 			finally
 			{
 				if (memStream != null)
-					((IDisposable)memStream).Dispose ();
+					memStream.Dispose ();
 			}
 		}
 
@@ -781,13 +781,13 @@ namespace passkeep
             finally
             {
                if (cs != null)
-                  ((IDisposable)cs).Dispose ();
+                  cs.Dispose ();
             }
          }
          finally
          {
             if (stream != null)
-               ((IDisposable)stream).Dispose ();
+               stream.Dispose ();
          }
 			//
 			return dataSize;
@@ -822,7 +822,7 @@ namespace passkeep
 
 		private IntPtr FindTargetWindow (Point pt)
 		{
-			SeqPoint pt_temp = new SeqPoint();
+			POINT pt_temp = new POINT();
 			pt_temp.x = pt.X;
 			pt_temp.y = pt.Y;
 
@@ -868,13 +868,13 @@ namespace passkeep
             finally
             {
                if (cs != null)
-                  ((IDisposable)cs).Dispose ();
+                  cs.Dispose ();
             }
          }
          finally
          {
             if (memStream != null)
-               ((IDisposable)memStream).Dispose ();
+               memStream.Dispose ();
          }
 		}
 
@@ -902,13 +902,13 @@ namespace passkeep
             finally
             {
                if (cs != null)
-                  ((IDisposable)cs).Dispose ();
+                  cs.Dispose ();
             }
          }
          finally
          {
             if (memStream != null)
-               ((IDisposable)memStream).Dispose ();
+               memStream.Dispose ();
          }
 		}
 
@@ -955,7 +955,7 @@ namespace passkeep
 					finally
 					{
 					   if (cs != null)
-					      ((IDisposable)cs).Dispose ();
+					      cs.Dispose ();
 					}
 					XmlTextReader tr = new XmlTextReader (memStream);
 					HybridDictionary hd = new HybridDictionary ();
@@ -1008,13 +1008,13 @@ namespace passkeep
 						finally
 						{
 							if (tw != null)
-								((IDisposable)tw).Dispose ();
+								tw.Dispose ();
 						}
 					}
 					finally
 					{
 						if (memStream != null)
-							((IDisposable)memStream).Dispose ();
+							memStream.Dispose ();
 					}
 				}
 				catch (System.Exception)
@@ -1024,7 +1024,7 @@ namespace passkeep
 				finally
 				{
                if (stream != null)
-                  ((IDisposable)stream).Dispose ();
+                  stream.Dispose ();
 					decRij.Dispose ();
 					des3.Clear ();
 				}
@@ -1044,7 +1044,7 @@ namespace passkeep
          dlg.ShowDialog ();
 		}
 
-      private struct SeqRect
+      private struct RECT
       {
          public int left; 
          public int top;
@@ -1052,7 +1052,7 @@ namespace passkeep
          public int bottom;
       }
 
-      private struct SeqPoint
+      private struct POINT
       {
          public int x; 
          public int y;
@@ -1100,7 +1100,7 @@ namespace passkeep
 			IntPtr hwnd = this.FindTargetWindow (cursorPt);
 			if (hwnd.ToInt64() != 0 )
 			{
-            SeqRect rect;
+            RECT rect;
             if (GetWindowRect (hwnd, out rect) == true)
 				{
 					Rectangle bounds = new Rectangle ();
