@@ -135,7 +135,7 @@ namespace Tests
             Assert.True(users.IsUserExist("erin", "pe"));
             Assert.False(users.IsUserExist("erin", "pa"));
 
-            OnServerWindow<SLC_SERVER.Gui.User>("exitToolStripMenuItem", form =>
+            OnServerWindow<SLC_SERVER.Gui.User>("usersToolStripMenuItem", form =>
             {
                 ListView list = (ListView)Ui.Field(form, "ListViewUsers");
                 Assert.Equal(new[] { "alice", "bob", "carol", "dave", "erin" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
@@ -202,7 +202,7 @@ namespace Tests
             Assert.Equal(6120, ((Setting)BinarySerialization.Deserialize(file)).ServerPortNumber);
             try
             {
-                OnServerWindow<SLC_SERVER.Gui.Settings>("aboutToolStripMenuItem1", form =>
+                OnServerWindow<SLC_SERVER.Gui.Settings>("settingsToolStripMenuItem", form =>
                 {
                     Assert.Equal(6120, ((NumericUpDown)Ui.Field(form, "numPort")).Value);
                     ((NumericUpDown)Ui.Field(form, "numPort")).Value = 7001;

@@ -94,7 +94,7 @@ namespace SLC_SERVER
                 {
                     // Check for fill character
                     c1 = data[i];
-                    if ('=' == c1) break;
+                    if (fillchar == c1) break;
                     c1 = (char)cvt.IndexOf(c1);
                     c2 = (char)(((c2 << 4) & 0xf0) | ((c1 >> 2) & 0xf));
 
@@ -107,7 +107,7 @@ namespace SLC_SERVER
                 {
                     // Check for fill character
                     c2 = data[i];
-                    if ('=' == c2) break;
+                    if (fillchar == c2) break;
                     c2 = (char)cvt.IndexOf(c2);
                     c1 = (char)(((c1 << 6) & 0xc0) | c2);
 

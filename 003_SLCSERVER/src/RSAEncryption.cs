@@ -88,13 +88,13 @@ namespace SLC_SERVER
                 myRSA.FromXmlString(p);
 
                 // size of the RSA modulus in bytes
-                int AsciiChar = 128;
+                int ModulusSize = 128;
                
                 // getting the array of bytes of the letters 
                 byte[] t = System.Text.Encoding.UTF32.GetBytes(Message);
                 
                 // our block size in RSA (also known as the size of each sub message)
-                int BlockSize = AsciiChar - 42;
+                int BlockSize = ModulusSize - 42;
 
                  // Number of Array of bytes
                 int ByteArraySize = t.Length;
@@ -270,7 +270,7 @@ namespace SLC_SERVER
                 }
                 finally
                 {
-                    if (bw != null) ((IDisposable)bw).Dispose();
+                    if (bw != null) bw.Dispose();
                 }
                 Done = true;
             }
@@ -320,7 +320,7 @@ namespace SLC_SERVER
                 }
                 finally
                 {
-                    if (bw != null) ((IDisposable)bw).Dispose();
+                    if (bw != null) bw.Dispose();
                 }
                 byte[] c = rsa.Decrypt(KeyBytes, false);
 

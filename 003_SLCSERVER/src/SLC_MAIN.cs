@@ -29,7 +29,7 @@ namespace SLC_SERVER
         private UserManager userManager;
         private System.Windows.Forms.MenuStrip menuStrip1;
         private System.Windows.Forms.ToolStripMenuItem fileToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem usersToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem servicesToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem startListeningToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem stopListeningToolStripMenuItem;
@@ -37,8 +37,8 @@ namespace SLC_SERVER
         private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabel1;
         private System.Windows.Forms.ToolStripStatusLabel ServerStatusLabel;
         private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabel3;
-        private System.Windows.Forms.ToolStripMenuItem aboutToolStripMenuItem1;
-        private System.Windows.Forms.ToolStripMenuItem exoToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem settingsToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem;
         private System.Windows.Forms.ToolStripStatusLabel LocalIPLabel;
         private System.Windows.Forms.ListView ListViewOnlineUser;
         private static System.Collections.Hashtable OnlineClients = new Hashtable(50); 
@@ -359,7 +359,7 @@ namespace SLC_SERVER
                         {
                             if (AuthenticateClient(Client) == true)
                             {
-                                ChatClient DesChat = new ChatClient(Client, (String)OnlineClients[Client], this);
+                                new ChatClient(Client, (String)OnlineClients[Client], this);
                             }
                             else
                                 Client.Close();
@@ -421,7 +421,7 @@ namespace SLC_SERVER
             stopListeningToolStripMenuItem.Enabled = true;
         }
 
-        private void exoToolStripMenuItem_Click(object sender, EventArgs e)
+        private void exitToolStripMenuItem_Click(object sender, EventArgs e)
         {
             
             StopServer();
@@ -431,7 +431,7 @@ namespace SLC_SERVER
    
         }
 
-        private void exitToolStripMenuItem_Click(object sender, EventArgs e)
+        private void usersToolStripMenuItem_Click(object sender, EventArgs e)
         {
             User UserForm = new User();
             UserForm.Show();
@@ -507,7 +507,7 @@ namespace SLC_SERVER
                 return null;
              }
 
-        private void aboutToolStripMenuItem1_Click(object sender, EventArgs e)
+        private void settingsToolStripMenuItem_Click(object sender, EventArgs e)
         {
             Gui.Settings settings = new Gui.Settings();
             settings.Show();
@@ -550,12 +550,12 @@ namespace SLC_SERVER
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SLC_MAIN));
             this.menuStrip1 = new System.Windows.Forms.MenuStrip();
             this.fileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.usersToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.exitToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.exoToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.servicesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.startListeningToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.stopListeningToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.aboutToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.settingsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.aboutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.statusStrip1 = new System.Windows.Forms.StatusStrip();
             this.toolStripStatusLabel1 = new System.Windows.Forms.ToolStripStatusLabel();
@@ -582,7 +582,7 @@ namespace SLC_SERVER
             this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.fileToolStripMenuItem,
             this.servicesToolStripMenuItem,
-            this.aboutToolStripMenuItem1,
+            this.settingsToolStripMenuItem,
             this.aboutToolStripMenuItem});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
             this.menuStrip1.Name = "menuStrip1";
@@ -593,26 +593,26 @@ namespace SLC_SERVER
             // fileToolStripMenuItem
             // 
             this.fileToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.exitToolStripMenuItem,
-            this.exoToolStripMenuItem});
+            this.usersToolStripMenuItem,
+            this.exitToolStripMenuItem});
             this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
             this.fileToolStripMenuItem.Size = new System.Drawing.Size(49, 20);
             this.fileToolStripMenuItem.Text = "Файл";
             // 
+            // usersToolStripMenuItem
+            // 
+            this.usersToolStripMenuItem.Image = global::SLC_SERVER.Properties.Resources.user;
+            this.usersToolStripMenuItem.Name = "usersToolStripMenuItem";
+            this.usersToolStripMenuItem.Size = new System.Drawing.Size(162, 22);
+            this.usersToolStripMenuItem.Text = "Потребители";
+            this.usersToolStripMenuItem.Click += new System.EventHandler(this.usersToolStripMenuItem_Click);
+            // 
             // exitToolStripMenuItem
             // 
-            this.exitToolStripMenuItem.Image = global::SLC_SERVER.Properties.Resources.user;
             this.exitToolStripMenuItem.Name = "exitToolStripMenuItem";
             this.exitToolStripMenuItem.Size = new System.Drawing.Size(162, 22);
-            this.exitToolStripMenuItem.Text = "Потребители";
+            this.exitToolStripMenuItem.Text = "Изход";
             this.exitToolStripMenuItem.Click += new System.EventHandler(this.exitToolStripMenuItem_Click);
-            // 
-            // exoToolStripMenuItem
-            // 
-            this.exoToolStripMenuItem.Name = "exoToolStripMenuItem";
-            this.exoToolStripMenuItem.Size = new System.Drawing.Size(162, 22);
-            this.exoToolStripMenuItem.Text = "Изход";
-            this.exoToolStripMenuItem.Click += new System.EventHandler(this.exoToolStripMenuItem_Click);
             // 
             // servicesToolStripMenuItem
             // 
@@ -639,12 +639,12 @@ namespace SLC_SERVER
             this.stopListeningToolStripMenuItem.Text = "Стоп";
             this.stopListeningToolStripMenuItem.Click += new System.EventHandler(this.stopListeningToolStripMenuItem_Click);
             // 
-            // aboutToolStripMenuItem1
+            // settingsToolStripMenuItem
             // 
-            this.aboutToolStripMenuItem1.Name = "aboutToolStripMenuItem1";
-            this.aboutToolStripMenuItem1.Size = new System.Drawing.Size(79, 20);
-            this.aboutToolStripMenuItem1.Text = "Настройки";
-            this.aboutToolStripMenuItem1.Click += new System.EventHandler(this.aboutToolStripMenuItem1_Click);
+            this.settingsToolStripMenuItem.Name = "settingsToolStripMenuItem";
+            this.settingsToolStripMenuItem.Size = new System.Drawing.Size(79, 20);
+            this.settingsToolStripMenuItem.Text = "Настройки";
+            this.settingsToolStripMenuItem.Click += new System.EventHandler(this.settingsToolStripMenuItem_Click);
             // 
             // aboutToolStripMenuItem
             // 
