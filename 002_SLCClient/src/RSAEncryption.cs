@@ -75,9 +75,9 @@ namespace SLC_Client
                 string PublicKey = fileReader.ReadToEnd();
                 fileReader.Close();
                 RSAprovider.FromXmlString(PublicKey);
-                int value = 128;
+                int ModulusSize = 128;
                 byte[] data = Encoding.UTF32.GetBytes(Message);
-                int Size = value - 42;
+                int Size = ModulusSize - 42;
                 int Length = data.Length;
                 int range = Length / Size;
                 StringBuilder Encrypting = new StringBuilder();
@@ -92,9 +92,9 @@ namespace SLC_Client
                     {
                         sizeLeft = Size;
                     }
-                    byte[] length = new byte[sizeLeft];
-                    Buffer.BlockCopy(data, Size * i, length, 0, length.Length);
-                    byte[] encryptedMessage = RSAprovider.Encrypt(length, false);
+                    byte[] blockbytes = new byte[sizeLeft];
+                    Buffer.BlockCopy(data, Size * i, blockbytes, 0, blockbytes.Length);
+                    byte[] encryptedMessage = RSAprovider.Encrypt(blockbytes, false);
                     Array.Reverse(encryptedMessage);
                     Encrypting.Append(Convert.ToBase64String(encryptedMessage));
                 }

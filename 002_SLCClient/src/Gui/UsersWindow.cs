@@ -136,8 +136,7 @@ namespace SLC_Client.Gui
                     // one character after the marker. For "[OnlineClients]?a,b[OfflineClients]?c",
                     // OfflineStartIndex is 19, which gives Substring(16, 3) = "a,b".
                     Temp = AllUsersList.Substring(16, OfflineStartIndex - 16);
-                    string Temp2 = Temp.Substring(0);
-                    Final = Temp2.Split(',');
+                    Final = Temp.Split(',');
                     OnlineTree = ContactstreeView.Nodes.Add("Online", "Online(" + Final.Length + ")", 1);
                     foreach (string str in Final)
                     {
@@ -164,8 +163,7 @@ namespace SLC_Client.Gui
                     // marker plus one character and takes the rest. In the example above this
                     // starts at 36 and yields "c".
                     Temp1 = AllUsersList.Substring((OfflineStartIndex + 17), AllUsersList.Length - (OfflineStartIndex + 17));
-                    string Temp3 = Temp1.Substring(0);
-                    Final = Temp3.Split(',');
+                    Final = Temp1.Split(',');
                     OfflineTree = ContactstreeView.Nodes.Add("Offline", "Offline(" + Final.Length + ")", 0);
                     foreach (string str in Final)
                     {
