@@ -275,50 +275,8 @@ namespace SLC_SERVER
             CheckForIllegalCrossThreadCalls = true;
             // remove the User from the hash table of the OnlineCLients
             OnlineClients.Remove(UserToRemove);
-            // CReate an instance of the UserManager class
-            UserManager UserManager = new UserManager();
-            // THe bullet iwas acts to describe the clientsthat wil receive the new list of online and offline users
-            StreamWriter Sendlist;
-            // Get all the users
-            ArrayList Membres = UserManager.GetAllUsers();
-
-            // Create iteration from the onlineClient hash table
-            foreach (DictionaryEntry Ded in OnlineClients)
-            {
-               // initialize the online and offline clients
-               String OnlineClient, offlineclient;
-               // Set the online client with its suffix oline client :-)
-               OnlineClient = "[OnlineClients]";
-               // Set the offline client with its suffix offline es
-               offlineclient = "[OfflineClients]";
-               //create a stream writer to send the updated list of users to all online users
-               // cast every TCpclient stream to the Sendlistso that every user gets it
-               // cast ded.key TCpclients to the Stream
-                Sendlist=new StreamWriter(((TcpClient)Ded.Key).GetStream());
-                //Cycle through every user to check its 
-                foreach (UserData User in Membres)
-                {
-                    // Get the username from the membres list
-                    String Username = User.GetUserName();
-                    // Check if the username is in the online client hash table
-                    if (OnlineClients.ContainsValue(Username) && Ded.Value.ToString() != Username)
-                        // increment the OnlineCLient veroable with the username appended with the ","
-                        OnlineClient = OnlineClient + "," + Username;
-                    // check if the online hash table doesnt contain the username
-                    else if (!OnlineClients.ContainsValue(Username) && Ded.Value.ToString() != Username)
-                        // increment the offlineclient  with the username and ","
-                        offlineclient =  offlineclient + "," + Username;
-                }
-                // Send the onlinclient and offlinecclient to the user, unless its connection has ended
-                try
-                {
-                    Sendlist.WriteLine(OnlineClient+offlineclient);
-                    Sendlist.Flush();
-                }
-                catch (IOException) { }
-                // release the streamwriter  Sendlist from the memory
-                Sendlist = null;
-            }
+            // Send the new list of online and offline users to those still online
+            BroadcoastUserList(UserName);
         }
         /// <summary>
         /// This funtion mainly Starts the server listening and goes into continuos loop until
