@@ -156,6 +156,26 @@ namespace Tests
         }
 
         [Fact]
+        public void IdleCloseWithTheAboutBoxOpenEndsTheProgram()
+        {
+            Ui.Run(ui =>
+            {
+                PassInfoKeep main = null;
+                ui.Then<CheckPass>(f => Ui.Fill(f, "master"))
+                  .Then<PassInfoKeep>(f => { main = (PassInfoKeep)f; f.BeginInvoke(new Action(() => Menu(main, "menuAbout"))); })
+                  .Then<About>(f =>
+                  {
+                      // a minute without input, and the timer's tick inside the About box's modal loop
+                      typeof(PassInfoKeep).GetField("_lastUsed", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, DateTime.UtcNow.AddMinutes(-2));
+                      Ui.Call(main, "timer1_Tick", null, EventArgs.Empty);
+                  });
+                Main();
+                Assert.True(ui.Done);
+                Assert.True(main.IsDisposed);
+            });
+        }
+
+        [Fact]
         public void DeleteRemovesTheSelectedEntryOnlyAfterYes()
         {
             Ui.Run(ui =>

@@ -1084,13 +1084,24 @@ namespace passkeep
             {
                formList.Add(form);
             }
+            bool dialogOpen = false;
             foreach (Form otherForm in formList)
             {
+               if (otherForm == this)
+                  continue;
+               // a dialog's window goes once its modal loop has ended: this form closes after
+               // that, in its own loop (Mono's Application.Run does not end if it closes in the dialog's)
+               if (otherForm.Modal)
+               {
+                  otherForm.HandleDestroyed += delegate { BeginInvoke (new MethodInvoker (Close)); };
+                  dialogOpen = true;
+               }
                otherForm.Close();
             }
 
             // close this form
-            this.Close();
+            if (!dialogOpen)
+               this.Close();
          }
       }
 
